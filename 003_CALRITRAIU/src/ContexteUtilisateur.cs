@@ -29,7 +29,7 @@ namespace CALRITRA.IU
         {
             this.nomSousCleSousDossier = Nom;
             this.pathVersion = Application.UserAppDataPath;
-            this.pathSansVersion = pathVersion.Substring(0, pathVersion.LastIndexOf("\\"));
+            this.pathSansVersion = pathVersion.Substring(0, pathVersion.LastIndexOf(Path.DirectorySeparatorChar));
         }
 
         public void Sauver(object Objet)
