@@ -1,0 +1,107 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using CALRITRA.Utilities;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CALRITRA.Tests
+{
+    /// <summary>
+    /// Outils partagés des tests : les modules de licence des tests, la réponse aux dialogues
+    /// modaux et le lancement d'un programme sous Mono.
+    /// </summary>
+    static class Outils
+    {
+        /// <summary>
+        /// Les modules déclarés par les ressources .alr. de ce projet de tests. Le lanceur de tests
+        /// n'a pas d'assembly d'entrée qui situe le contexte utilisateur : les certificats vont
+        /// dans le contexte de l'application.
+        /// </summary>
+        static Outils()
+        {
+            ProductModules.LicenceFilePathStrategy = eLicenseFilePathStrategy.ApplicationContext;
+            ProductModules.CreateInstanceForAssembly(typeof(Outils).Assembly);
+        }
+
+        public static ProductModules Modules { get { return ProductModules.Instance; } }
+
+        /// <summary>
+        /// Répond aux dialogues modaux qui s'ouvriront sur ce fil : chaque réponse ferme la fenêtre
+        /// active avec ce résultat, et son titre est noté dans titres.
+        /// </summary>
+        public static System.Windows.Forms.Timer Repondre(System.Collections.Generic.List<string> titres, params DialogResult[] reponses)
+        {
+            int i = 0;
+            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 300 };
+            t.Tick += delegate
+            {
+                Form f = Form.ActiveForm;
+                if (f == null && Application.OpenForms.Count > 0)
+                    f = Application.OpenForms[Application.OpenForms.Count - 1];
+                if (f != null && f.Modal && i < reponses.Length)
+                {
+                    titres.Add(f.Text);
+                    f.DialogResult = reponses[i++];
+                }
+            };
+            t.Start();
+            return t;
+        }
+
+        /// <summary>Lance un programme sous Mono, avec MONO_IOMAP et l'affichage de ce processus.</summary>
+        public static Process Lancer(string exe, string arguments, string journal = null)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            if (journal != null)
+                psi.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + journal;
+            return Process.Start(psi);
+        }
+
+        /// <summary>Attend la fenêtre de ce titre (xdotool), y tape texte puis ces touches.</summary>
+        public static void Touches(string titre, string texte, params string[] touches)
+        {
+            for (int essai = 0; essai < 120; essai++)
+            {
+                string fenetre = Executer("xdotool", "search --name \"^" + titre + "$\"").Split('\n')[0].Trim();
+                if (fenetre != "")
+                {
+                    Thread.Sleep(500);
+                    Executer("xdotool", "windowfocus --sync " + fenetre);
+                    if (texte != null)
+                        Executer("xdotool", "type \"" + texte + "\"");
+                    Executer("xdotool", "key " + string.Join(" ", touches));
+                    Thread.Sleep(500);
+                    return;
+                }
+                Thread.Sleep(250);
+            }
+            throw new TimeoutException("Fenêtre <" + titre + "> jamais ouverte.");
+        }
+
+        public static string Executer(string programme, string arguments)
+        {
+            Process p = Process.Start(new ProcessStartInfo(programme, arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+            string sortie = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return sortie;
+        }
+
+        public static string DossierTemporaire()
+        {
+            string d = Path.Combine(Path.GetTempPath(), "calritra-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(d);
+            return d;
+        }
+    }
+}
