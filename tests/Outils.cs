@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using CALRITRA.Utilities;
@@ -95,6 +96,22 @@ namespace CALRITRA.Tests
             string sortie = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
             return sortie;
+        }
+
+        /// <summary>Attend un fichier de ce dossier (ce motif) absent de la liste avant.</summary>
+        public static string AttendreNouveauFichier(string dossier, string[] avant, string motif = "*")
+        {
+            for (int essai = 0; essai < 120; essai++)
+            {
+                string nouveau = Directory.GetFiles(dossier, motif).Except(avant).FirstOrDefault();
+                if (nouveau != null && new FileInfo(nouveau).Length > 0)
+                {
+                    Thread.Sleep(500);
+                    return nouveau;
+                }
+                Thread.Sleep(250);
+            }
+            throw new TimeoutException("Aucun nouveau fichier dans " + dossier);
         }
 
         public static string DossierTemporaire()

@@ -327,7 +327,9 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
             {
                 fluxEntree = Console.In;
                 rediriger();
-                Application.Exit();
+                // Sous Mono, Application.Exit n'arrête plus la boucle de messages quand la
+                // vérification de licence l'a déjà appelé : le processus se termine ici.
+                Environment.Exit(0);
             }
             else
             {
