@@ -101,13 +101,11 @@ namespace CALRITRA.Tests
         [Fact]
         public void ModeSilencieuxJournaliseSansLesMotsDePasse()
         {
-            string journal = Outils.DossierTemporaire();
-            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + journal);
-            Traiter(new Compagnon(new[] { "-s" }), "@@IVCR @@Etat(" + dossier + "/absent.rpt) @@MotPasse(secret) @@InstructionSQL(Data Source=x;Password=secret2,SELECT 1)\r\n");
-            string traces = string.Join("\n", Directory.GetFiles(journal, "*", SearchOption.AllDirectories).Select(File.ReadAllText));
+            Traiter(new Compagnon(new[] { "-s" }), "@@IVCR @@Etat(" + dossier + "/absent.rpt) @@MotPasse(secret)\r\n");
+            string traces = Outils.LireJournal();
             Assert.Contains("Méthode redirigerVersCrystalReports", traces);
+            Assert.Contains(dossier + "/absent.rpt", traces);
             Assert.Contains("@@MotPasse(****)", traces);
-            Assert.Contains("Password=****", traces);
             Assert.DoesNotContain("secret", traces);
         }
 

@@ -181,7 +181,7 @@ namespace CALRITRA.Tests
                 if (!p.HasExited)
                     p.Kill();
             }
-            string traces = string.Join("\n", Directory.GetFiles(journal, "*", SearchOption.AllDirectories).Select(File.ReadAllText));
+            string traces = Outils.LireJournal(journal);
             Assert.Contains("Licensing Client trace - NoCertificateFile", traces);
             Assert.Contains("Licensing Client trace - InstallationNoLicense", traces);
         }

@@ -24,11 +24,20 @@ namespace CALRITRA.Tests
         /// </summary>
         static Outils()
         {
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Journal);
             ProductModules.LicenceFilePathStrategy = eLicenseFilePathStrategy.ApplicationContext;
             ProductModules.CreateInstanceForAssembly(typeof(Outils).Assembly);
         }
 
         public static ProductModules Modules { get { return ProductModules.Instance; } }
+
+        /// <summary>Le dossier du journal d'événements de ce processus de tests (mode silencieux).</summary>
+        public static readonly string Journal = DossierTemporaire();
+
+        public static string LireJournal(string dossier = null)
+        {
+            return string.Join("\n", Directory.GetFiles(dossier ?? Journal, "*", SearchOption.AllDirectories).Select(File.ReadAllText));
+        }
 
         /// <summary>
         /// Répond aux dialogues modaux qui s'ouvriront sur ce fil : chaque réponse ferme la fenêtre
