@@ -91,11 +91,22 @@ namespace CALRITRA.Tests
         {
             List<string> titres = new List<string>();
             Compagnon c = new Compagnon(new string[0]);
-            using (Outils.Repondre(titres, DialogResult.Yes, DialogResult.Cancel, DialogResult.Cancel))
+            string apercu = Path.Combine(dossier, "apercu.txt");
+            bool exporteAvantLeClic = true;
+            Action<Form> exporterDepuisLApercu = f =>
+            {
+                if (f is Apercu)
+                {
+                    exporteAvantLeClic = File.Exists(apercu);
+                    f.Controls.OfType<ToolStrip>().Single().Items["btnExporter"].PerformClick();
+                }
+            };
+            using (Outils.Repondre(titres, exporterDepuisLApercu, DialogResult.Yes, DialogResult.Cancel, DialogResult.Cancel))
                 Traiter(c, "@@IVCR @@Etat(" + etat + ") @@Parametre(Client,Vu) @@Apercu(?) @@Exporter(" + dossier + "/apercu.txt)\r\n"
                     + "@@IVCR @@Etat(" + etat + ") @@Parametre(Client,Vu) @@ChoixImprimante\r\n");
             Assert.Equal(new[] { "Compagnon Impressions vers CR", "Compagnon Impressions vers CR - " + etat, "Compagnon Impressions vers CR" }, titres);
-            Assert.False(File.Exists(Path.Combine(dossier, "apercu.txt")));
+            Assert.False(exporteAvantLeClic);
+            Assert.Contains("Facture pour Vu", File.ReadAllText(apercu));
         }
 
         [Fact]

@@ -45,6 +45,12 @@ namespace CALRITRA.Tests
         /// </summary>
         public static System.Windows.Forms.Timer Repondre(System.Collections.Generic.List<string> titres, params DialogResult[] reponses)
         {
+            return Repondre(titres, null, reponses);
+        }
+
+        /// <summary>Comme Repondre, action étant faite sur chaque fenêtre avant sa réponse.</summary>
+        public static System.Windows.Forms.Timer Repondre(System.Collections.Generic.List<string> titres, Action<Form> action, params DialogResult[] reponses)
+        {
             int i = 0;
             System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 300 };
             t.Tick += delegate
@@ -55,6 +61,8 @@ namespace CALRITRA.Tests
                 if (f != null && f.Modal && i < reponses.Length)
                 {
                     titres.Add(f.Text);
+                    if (action != null)
+                        action(f);
                     f.DialogResult = reponses[i++];
                 }
             };
