@@ -27,7 +27,7 @@ namespace CALRITRA.Tests
             File.WriteAllText(Path.Combine(dossier, "Lignes.rpt"), "Lignes\nTABLE dbo.Lignes\n");
         }
 
-        public static void Traiter(Compagnon c, string flux)
+        internal static void Traiter(Compagnon c, string flux)
         {
             typeof(Compagnon).GetField("fluxEntree", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(c, new StringReader(flux));
             typeof(Compagnon).GetMethod("rediriger", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, null);
