@@ -104,7 +104,6 @@ namespace CALRITRA.Tests
         [Fact]
         public void MotDePasseDuProxyGardeChiffreDansLeRegistre()
         {
-            ModuleLicense b = Outils.Modules.GetModuleByCode("BASE");
             RegistryKey cle = Registry.CurrentUser.CreateSubKey("Desaware");
             ClientLicense cl = new ClientLicense("CALRITRA.Tests.alr.BASE", typeof(Outils).Assembly);
             string chiffre = Convert.ToBase64String(cl.EncryptServerData("PROXY_PASSPHRASE", new byte[16], "secret"));

@@ -108,6 +108,13 @@ namespace CrystalDecisions.CrystalReports.Engine
         public ReportDefinition ReportDefinition { get; private set; } = new ReportDefinition();
         public PrintOptions PrintOptions { get; } = new PrintOptions();
 
+        /// <summary>Le mot-clé d'une ligne qui déclare un paramètre, une table ou un sous-état ; sinon null.</summary>
+        private static string Declaration(string[] mots)
+        {
+            int minimum = mots[0] == "TABLE" ? 2 : mots[0] == "PARAMETRE" || mots[0] == "SOUSETAT" ? 3 : int.MaxValue;
+            return mots.Length >= minimum ? mots[0] : null;
+        }
+
         public void Load(string chemin)
         {
             lignes = File.ReadAllLines(chemin);
@@ -115,15 +122,16 @@ namespace CrystalDecisions.CrystalReports.Engine
             foreach (string ligne in lignes)
             {
                 string[] mots = ligne.Split(new[] { ' ' }, 4);
-                if (mots[0] == "PARAMETRE" && mots.Length >= 3)
+                string declaration = Declaration(mots);
+                if (declaration == "PARAMETRE")
                 {
                     ParameterFieldDefinition p = new ParameterFieldDefinition { Name = mots[1], Nombre = mots[2] == "Nombre" };
                     p.DefaultValues.Add(new ParameterDiscreteValue { Value = mots.Length > 3 ? mots[3] : "" });
                     DataDefinition.ParameterFields.Add(p);
                 }
-                else if (mots[0] == "TABLE" && mots.Length >= 2)
+                else if (declaration == "TABLE")
                     Database.Tables.Add(new Table { Location = ligne.Substring(6) });
-                else if (mots[0] == "SOUSETAT" && mots.Length >= 3)
+                else if (declaration == "SOUSETAT")
                 {
                     ReportDocument sousEtat = new ReportDocument();
                     sousEtat.Load(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(chemin)), ligne.Substring(10 + mots[1].Length)));
@@ -161,16 +169,17 @@ namespace CrystalDecisions.CrystalReports.Engine
             int table = 0;
             foreach (string ligne in lignes)
             {
-                string[] mots = ligne.Split(' ');
-                if (mots[0] == "PARAMETRE" && mots.Length >= 3)
+                string[] mots = ligne.Split(new[] { ' ' }, 4);
+                string declaration = Declaration(mots);
+                if (declaration == "PARAMETRE")
                     continue;
-                if (mots[0] == "TABLE" && mots.Length >= 2)
+                if (declaration == "TABLE")
                 {
                     Table t = Database.Tables[table++];
                     ConnectionInfo ci = t.LogOnInfo.ConnectionInfo;
                     sb.AppendLine("Table " + t.Location + " : serveur " + ci.ServerName + ", base " + ci.DatabaseName + ", utilisateur " + ci.UserID);
                 }
-                else if (mots[0] == "SOUSETAT" && mots.Length >= 3)
+                else if (declaration == "SOUSETAT")
                     sb.Append(SousEtats[mots[1]].Rendu());
                 else
                     sb.AppendLine(Regex.Replace(ligne, "\\{\\?([^}]+)\\}", m =>
