@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Principal;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using CALRITRA.Utilities;
 using Desaware.MachineLicense20;
@@ -154,16 +156,47 @@ namespace CALRITRA.Tests
             Assert.False(Base.DeactivateLicense());
         }
 
+        /// <summary>
+        /// Le premier essai passe par un autre serveur d'activation (l'adresse offerte, un port en
+        /// plus) : un écouteur local note les chemins demandés, puis la désactivation y va aussi.
+        /// </summary>
         [Fact]
         public void ExempleActivationRefuseeAnnuleePuisFinAvecTrace()
         {
             string journal = Outils.DossierTemporaire();
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ExempleUtilities.exe");
-            System.Diagnostics.Process p = Outils.Lancer(exe, "/LC_LOG", journal);
+            TcpListener libre = new TcpListener(IPAddress.Loopback, 0);
+            libre.Start();
+            int port = ((IPEndPoint)libre.LocalEndpoint).Port;
+            libre.Stop();
+            HttpListener serveur = new HttpListener();
+            serveur.Prefixes.Add("http://localhost:" + port + "/");
+            serveur.Start();
+            List<string> chemins = new List<string>();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext c = serveur.GetContext();
+                        lock (chemins)
+                            chemins.Add(c.Request.Url.AbsolutePath);
+                        c.Response.StatusCode = 500;
+                        c.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                    // écouteur fermé
+                }
+            }) { IsBackground = true }.Start();
+            System.Diagnostics.Process p = Outils.Lancer(exe, "/LC_LOG", journal, Outils.DossierTemporaire());
             try
             {
                 Outils.Touches("Erreur de protection", null, "Return");
-                Outils.Touches("Activation de la licence - Application.*", "CODE-REFUSE", "Return");
+                Outils.Touches("Activation de la licence - Application.*", "CODE-REFUSE", "Tab", "space", "Tab", "End");
+                Outils.Touches("Activation de la licence - Application.*", ":" + port, "Return");
                 Outils.Touches("Erreur", null, "Return");
                 Outils.Touches("Erreur de protection", null, "Return");
                 Outils.Touches("Activation de la licence - Application.*", null, "Escape");
@@ -174,11 +207,14 @@ namespace CALRITRA.Tests
                 Assert.Contains("Identifiant User = " + WindowsIdentity.GetCurrent().Name, sortie);
                 Assert.Contains("Date courante du serveur : " + DateTime.MinValue, sortie);
                 Assert.Contains("Désactivation : False", sortie);
+                lock (chemins)
+                    Assert.Equal(new[] { "/Activator.asmx", "/Desinstall.asmx" }, chemins);
             }
             finally
             {
                 if (!p.HasExited)
                     p.Kill();
+                serveur.Close();
             }
             string traces = Outils.LireJournal(journal);
             Assert.Contains("Licensing Client trace - NoCertificateFile", traces);

@@ -70,8 +70,9 @@ namespace CALRITRA.Tests
             return t;
         }
 
-        /// <summary>Lance un programme sous Mono, avec MONO_IOMAP et l'affichage de ce processus.</summary>
-        public static Process Lancer(string exe, string arguments, string journal = null)
+        /// <summary>Lance un programme sous Mono, avec MONO_IOMAP et l'affichage de ce processus ;
+        /// home donne un dossier personnel (donc un registre Mono) à part.</summary>
+        public static Process Lancer(string exe, string arguments, string journal = null, string home = null)
         {
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments)
             {
@@ -83,6 +84,8 @@ namespace CALRITRA.Tests
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             if (journal != null)
                 psi.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + journal;
+            if (home != null)
+                psi.EnvironmentVariables["HOME"] = home;
             return Process.Start(psi);
         }
 

@@ -640,9 +640,9 @@ namespace CALRITRA.Utilities
                 {
                     string url;
                     url = f.tbURLActivationServer.Text;
-                    if (url.ToCharArray(url.Length-1,1)[0] != '\\')
+                    if (url.ToCharArray(url.Length-1,1)[0] != '/')
                     {
-                        url += "\\";
+                        url += "/";
                     }
                     Hashtable licServersUrl = getLicensingServerURL();
                     licServersUrl[PropertySettingNameTranslationTable["CALRITRA_Utilities_LicensingClient_Calritra_Utilities_Activator"]] = url + "Activator.asmx";
