@@ -153,7 +153,7 @@ namespace CALRITRA.Tests
         [Fact]
         public void EcouteTcpUneDemandeParConnexionEtMenuDeLIcone()
         {
-            int port = 19100 + new Random().Next(500);
+            int port = Outils.PortLibre();
             Compagnon c = new Compagnon(new[] { "-p" + port });
             Thread ecoute = new Thread(() => typeof(Compagnon).GetMethod("attendreConnexionTCP", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, null));
             ecoute.Start();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Principal;
 using System.Text;
@@ -165,10 +164,7 @@ namespace CALRITRA.Tests
         {
             string journal = Outils.DossierTemporaire();
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ExempleUtilities.exe");
-            TcpListener libre = new TcpListener(IPAddress.Loopback, 0);
-            libre.Start();
-            int port = ((IPEndPoint)libre.LocalEndpoint).Port;
-            libre.Stop();
+            int port = Outils.PortLibre();
             HttpListener serveur = new HttpListener();
             serveur.Prefixes.Add("http://localhost:" + port + "/");
             serveur.Start();

@@ -134,6 +134,16 @@ namespace CALRITRA.Tests
             throw new TimeoutException("Aucun nouveau fichier dans " + dossier);
         }
 
+        /// <summary>Un port TCP libre de cette machine, donné par le système.</summary>
+        public static int PortLibre()
+        {
+            System.Net.Sockets.TcpListener libre = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            libre.Start();
+            int port = ((System.Net.IPEndPoint)libre.LocalEndpoint).Port;
+            libre.Stop();
+            return port;
+        }
+
         public static string DossierTemporaire()
         {
             string d = Path.Combine(Path.GetTempPath(), "calritra-" + Guid.NewGuid().ToString("N"));
