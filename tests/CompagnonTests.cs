@@ -154,10 +154,11 @@ namespace CALRITRA.Tests
         public void EcouteTcpUneDemandeParConnexionEtMenuDeLIcone()
         {
             int port = Outils.PortLibre();
-            Compagnon c = new Compagnon(new[] { "-p" + port });
+            Compagnon c = new Compagnon(new[] { "-p" + port, "-s" });
             Thread ecoute = new Thread(() => typeof(Compagnon).GetMethod("attendreConnexionTCP", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, null));
             ecoute.Start();
-            foreach (string client in new[] { "Tcp1", "Tcp2" })
+            // Un client qui rompt sa connexion (RST) n'arrête pas l'écoute des suivants.
+            foreach (string client in new[] { "Rompu", "Tcp1", "Tcp2" })
             {
                 string fichier = Path.Combine(dossier, client + ".txt");
                 for (int essai = 0; ; essai++)
@@ -166,7 +167,12 @@ namespace CALRITRA.Tests
                         using (TcpClient tcp = new TcpClient("127.0.0.1", port))
                         {
                             byte[] b = System.Text.Encoding.Default.GetBytes("@@IVCR @@Etat(" + etat + ") @@Parametre(Client," + client + ") @@Copies(0) @@Exporter(" + fichier + ")\r\n");
-                            tcp.GetStream().Write(b, 0, b.Length);
+                            tcp.GetStream().Write(b, 0, client == "Rompu" ? 6 : b.Length);
+                            if (client == "Rompu")
+                            {
+                                tcp.Client.LingerState = new LingerOption(true, 0);
+                                tcp.Client.Close();
+                            }
                         }
                         break;
                     }
@@ -174,8 +180,12 @@ namespace CALRITRA.Tests
                     {
                         Thread.Sleep(250);
                     }
-                Assert.Contains("Facture pour " + client, File.ReadAllText(Outils.AttendreNouveauFichier(dossier, new string[0], client + ".txt")));
+                if (client != "Rompu")
+                    Assert.Contains("Facture pour " + client, File.ReadAllText(Outils.AttendreNouveauFichier(dossier, new string[0], client + ".txt")));
             }
+            // L'écoute n'est ouverte qu'aux programmes de ce poste.
+            TcpListener serveur = (TcpListener)typeof(Compagnon).GetField("serveurTCP", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c);
+            Assert.Equal(System.Net.IPAddress.Loopback, ((System.Net.IPEndPoint)serveur.LocalEndpoint).Address);
             NotifyIcon icone = (NotifyIcon)typeof(Compagnon).GetField("iconeNotification", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c);
             Assert.Equal(new[] { "A propos de", "-", "Quitter" }, icone.ContextMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text));
             List<string> titres = new List<string>();

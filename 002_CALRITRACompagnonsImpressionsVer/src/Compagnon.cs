@@ -374,14 +374,29 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
         {
             try
             {
-                serveurTCP = new TcpListener(IPAddress.Any, portTCP);
+                // Seuls les programmes de ce poste joignent le compagnon.
+                serveurTCP = new TcpListener(IPAddress.Loopback, portTCP);
                 serveurTCP.Start();
                 while (!finProcessusEcoute)
                 {
                     Socket s = serveurTCP.AcceptSocket();
-                    fluxEntree = s;
-                    rediriger();
-                    s.Close();
+                    try
+                    {
+                        fluxEntree = s;
+                        rediriger();
+                    }
+                    catch (SocketException ex)
+                    {
+                        // La connexion rompue par son client n'arrête pas l'écoute.
+                        if (modeSilencieux)
+                            EventLog.WriteEntry(Application.ProductName, ex.Message, EventLogEntryType.Error);
+                        else
+                            MessageBox.Show(ex.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
+                    finally
+                    {
+                        s.Close();
+                    }
                 }
             }
             catch (Exception ex)
