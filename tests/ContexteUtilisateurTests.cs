@@ -10,15 +10,22 @@ namespace CALRITRA.Tests
     {
         private ContexteUtilisateur contexte = new ContexteUtilisateur("Tests" + Guid.NewGuid().ToString("N"));
 
+        private class FormulaireDeBase : Form { }
+
+        private class FormulaireDeLApplication : FormulaireDeBase { }
+
         [Fact]
         public void FormulaireRestaureSaPositionEtSaTaille()
         {
-            Form f = new Form();
-            f.SetBounds(10, 20, 300, 200);
-            contexte.Sauver(f);
-            f.SetBounds(0, 0, 150, 150);
-            contexte.Restaurer(f);
-            Assert.Equal(new Rectangle(10, 20, 300, 200), f.Bounds);
+            // Un formulaire dérivé d'un formulaire de base de l'application l'est aussi.
+            foreach (Form f in new Form[] { new Form(), new FormulaireDeLApplication() })
+            {
+                f.SetBounds(10, 20, 300, 200);
+                contexte.Sauver(f);
+                f.SetBounds(0, 0, 150, 150);
+                contexte.Restaurer(f);
+                Assert.Equal(new Rectangle(10, 20, 300, 200), f.Bounds);
+            }
         }
 
         [Fact]
@@ -96,6 +103,8 @@ namespace CALRITRA.Tests
         {
             contexte.Sauver("valeur", "Cle");
             Assert.Equal("valeur", contexte.Restaurer("Cle"));
+            contexte.Sauver(42, "Entier");
+            Assert.Equal("42", contexte.Restaurer("Entier"));
             Assert.Equal("", contexte.Restaurer("CleAbsente"));
         }
 

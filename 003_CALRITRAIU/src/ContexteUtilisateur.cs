@@ -39,11 +39,11 @@ namespace CALRITRA.IU
 
         public void Sauver(object Objet, bool Version)
         {
-            // Matches only the exact type or its direct base type by full name, so a class two
-            // levels below Form ends at the ArgumentException. Janus and DotNetBar types are
+            // A form of any depth below Form is matched by its type; the other controls match only
+            // the exact type or its direct base type by full name. Janus and DotNetBar types are
             // matched by name and used through reflection, so this assembly needs no reference to
             // them.
-            if (Objet.GetType().ToString() == "System.Windows.Forms.Form" || Objet.GetType().BaseType.ToString() == "System.Windows.Forms.Form")
+            if (Objet is Form)
             {
                 this.sauverForm((Form)Objet, Version);
                 return;
@@ -117,7 +117,7 @@ namespace CALRITRA.IU
             //Si l'on maintient SHift enfoncé, on n'effectue pas le traitement
             if (Control.ModifierKeys == Keys.Shift) return;
 
-            if (Objet.GetType().ToString() == "System.Windows.Forms.Form" || Objet.GetType().BaseType.ToString() == "System.Windows.Forms.Form")
+            if (Objet is Form)
             {
                 this.restaurerForm((Form)Objet, Version);
                 return;
@@ -183,18 +183,21 @@ namespace CALRITRA.IU
             // version are not seen.
             if (Version)
             {
-                return Application.UserAppDataRegistry.CreateSubKey(this.nomSousCleSousDossier);
+                using (RegistryKey registre = Application.UserAppDataRegistry)
+                    return registre.CreateSubKey(this.nomSousCleSousDossier);
             }
             else
             {
                 string ssdossier;
-                ssdossier = Application.UserAppDataRegistry.Name;
+                using (RegistryKey registre = Application.UserAppDataRegistry)
+                    ssdossier = registre.Name;
                 ssdossier = ssdossier.Substring(Registry.CurrentUser.Name.Length + 1);
                 ssdossier = ssdossier.Substring(0, ssdossier.LastIndexOf("\\"));
                 // Reading UserAppDataRegistry above creates the versioned key, so this parent
                 // exists. The sub-key is created under it and is shared by every version of the
                 // application.
-                return Registry.CurrentUser.OpenSubKey(ssdossier, true).CreateSubKey(this.nomSousCleSousDossier);
+                using (RegistryKey parent = Registry.CurrentUser.OpenSubKey(ssdossier, true))
+                    return parent.CreateSubKey(this.nomSousCleSousDossier);
             }
 
         }
@@ -635,9 +638,8 @@ namespace CALRITRA.IU
                 cle = OuvrirRegistre(Version);
                 if (cle != null)
                 {
-                    // A value stored by sauverValeur from an int is a DWORD, so this cast throws
-                    // and the catch returns "".
-                    return (string)cle.GetValue(Cle, "");
+                    // A value stored by sauverValeur from an int is a DWORD, returned as its text.
+                    return cle.GetValue(Cle, "").ToString();
                 }
                 else
                 {
