@@ -53,6 +53,9 @@ namespace CALRITRA.Tests
             Assert.Equal("ancien", File.ReadAllText(Directory.GetFiles(dossier, "fixe_*.txt").Single()));
             Traiter(new Compagnon(new string[0]), "@@IVCR @@Etat(" + etat + ") @@Parametre(Client,C) @@Copies(0) @@Exporter(" + dossier + "/inconnu.xyz)\r\n");
             Assert.False(File.Exists(Path.Combine(dossier, "inconnu.xyz")));
+            // Un dossier dont le nom commence par d n'est pas une date.
+            Traiter(new Compagnon(new string[0]), "@@IVCR @@Etat(" + etat + ") @@Parametre(Client,D) @@Copies(0) @@Exporter(" + dossier + "/donnees/rapport.txt)\r\n");
+            Assert.Contains("Facture pour D", File.ReadAllText(Path.Combine(dossier, "donnees", "rapport.txt")));
         }
 
         [Fact]

@@ -713,7 +713,8 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
             if (rgxMarqueurExporter.IsMatch(sequenceRedirection))
             {
                 fichierExportation = rgxMarqueurExporter.Match(sequenceRedirection).Groups[1].Value;
-                fichierExportation = fichierExportation.Replace("/d", DateTime.Now.ToString("yyMMddhhmmss"));
+                // « /d » marque la date, sauf au début d'un nom de dossier ou de fichier (« /donnees »).
+                fichierExportation = Regex.Replace(fichierExportation, "/d(?![\\p{L}\\d])", DateTime.Now.ToString("yyMMddhhmmss"));
                 fichierExportation = fichierExportation.Replace("/", "\\");
                 fichierExportation = fichierExportation.Replace("\r", "");
                 fichierExportation = fichierExportation.Replace("\n", "");
