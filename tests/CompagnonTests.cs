@@ -23,7 +23,7 @@ namespace CALRITRA.Tests
         public CompagnonTests()
         {
             etat = Path.Combine(dossier, "Facture.rpt");
-            File.WriteAllText(etat, "PARAMETRE Montant Nombre 0\nFacture pour {?Client}\nMontant : {?Montant} EUR\nTABLE dbo.Factures\nSOUSETAT Lignes Lignes.rpt\n\fPage 2 de {?Client}\n");
+            File.WriteAllText(etat, "PARAMETRE Montant Nombre 0\nFacture pour {?Client}\nMontant : {?Montant} EUR\nMode {?IVCR}\nTABLE dbo.Factures\nSOUSETAT Lignes Lignes.rpt\n\fPage 2 de {?Client}\n");
             File.WriteAllText(Path.Combine(dossier, "Lignes.rpt"), "Lignes\nTABLE dbo.Lignes\n");
         }
 
@@ -73,10 +73,15 @@ namespace CALRITRA.Tests
         public void PlusieursDemandesParFluxSequencesImprimanteOtees()
         {
             string a = Path.Combine(dossier, "a.txt"), b = Path.Combine(dossier, "b.txt");
-            Traiter(new Compagnon(new string[0]), "\x1B&l1O@@IVCR @@Et\x1B&l0Oat(" + etat + ") @@Parametre(Client,Un) @@Copies(0) @@Exporter(" + a + ")\r\n"
+            Compagnon c = new Compagnon(new string[0]);
+            Traiter(c, "\x1B&l1O@@IVCR @@Et\x1B&l0Oat(" + etat + ") @@Parametre(Client,Un) @@Copies(0) @@Exporter(" + a + ")\r\n"
                 + "@@IVCR @@Etat(" + etat + ") @@Parametre(Client,Deux) @@Copies(0) @@Exporter(" + b + ")\r\n");
             Assert.Contains("Facture pour Un", File.ReadAllText(a));
             Assert.Contains("Facture pour Deux", File.ReadAllText(b));
+            // L'état gardé d'une demande à l'autre ne garde que la dernière valeur, mode de sortie compris.
+            CrystalDecisions.CrystalReports.Engine.ReportDocument r = (CrystalDecisions.CrystalReports.Engine.ReportDocument)typeof(Compagnon).GetField("etatCR", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c);
+            Assert.Equal("Deux", ((CrystalDecisions.Shared.ParameterDiscreteValue)Assert.Single(r.DataDefinition.ParameterFields["Client"].CurrentValues)).Value);
+            Assert.Equal("Imprimante", ((CrystalDecisions.Shared.ParameterDiscreteValue)Assert.Single(r.DataDefinition.ParameterFields["IVCR"].CurrentValues)).Value);
         }
 
         [Fact]

@@ -596,8 +596,6 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
             try
             {
                 ParameterValues paramValues = new ParameterValues();
-                foreach (ParameterDiscreteValue pdv in rptX.DataDefinition.ParameterFields[nomParametre].CurrentValues)
-                    paramValues.Add(pdv);
                 ParameterDiscreteValue discreteParamValue = new ParameterDiscreteValue();
                 discreteParamValue.Value = valeur;
                 paramValues.Add(discreteParamValue);
