@@ -101,19 +101,19 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
         [DllImport("shell32.dll", EntryPoint = "ShellExecuteA")]
         private static extern int ShellExecute(int hwnd, string lpOperation, string lpFile, string lpParameters, string lpDirectory, int nShowCmd);
 
-        [DllImport("winspool.drv", EntryPoint = "OpenPrinterA")]
+        [DllImport("winspool.drv", EntryPoint = "OpenPrinterA", SetLastError = true)]
         private static extern bool OpenPrinter([MarshalAs(UnmanagedType.LPStr)] string pPrinterName, out int phPrinter, int pDefault);
 
         [DllImport("winspool.drv", EntryPoint = "ClosePrinter")]
         private static extern bool ClosePrinter(int hPrinter);
 
-        [DllImport("winspool.drv", EntryPoint = "StartDocPrinterA")]
+        [DllImport("winspool.drv", EntryPoint = "StartDocPrinterA", SetLastError = true)]
         private static extern bool StartDocPrinter(int hPrinter, int Level, [MarshalAs(UnmanagedType.LPArray)] DOC_INFO_1[] pDocInfo);
 
-        [DllImport("winspool.drv", EntryPoint = "EndDocPrinter")]
+        [DllImport("winspool.drv", EntryPoint = "EndDocPrinter", SetLastError = true)]
         private static extern bool EndDocPrinter(int hPrinter);
 
-        [DllImport("winspool.drv", EntryPoint = "WritePrinter")]
+        [DllImport("winspool.drv", EntryPoint = "WritePrinter", SetLastError = true)]
         private static extern bool WritePrinter(int hPrinter, char[] pBuf, int cdBuf, out int pcWritten);
 
         [DllImport("kernel32.dll", EntryPoint = "GetLastError")]
@@ -515,7 +515,7 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
                     if (!new DirectoryInfo(fi.DirectoryName).Exists)
                         Directory.CreateDirectory(fi.DirectoryName);
                     if (fichierExportation.StartsWith("!") && fi.Exists)
-                        fi.MoveTo(Path.Combine(fi.DirectoryName, Path.GetFileNameWithoutExtension(fi.Name) + "_" + fi.LastWriteTime.ToString("yyMMddhhmmss") + fi.Extension));
+                        fi.MoveTo(Path.Combine(fi.DirectoryName, Path.GetFileNameWithoutExtension(fi.Name) + "_" + fi.LastWriteTime.ToString("yyMMddHHmmss") + fi.Extension));
                     rptX.ExportToDisk(exportationType, fichierDestination);
                 }
                 catch (Exception excep)
@@ -543,6 +543,8 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
                 {
                     foreach (Match i in instructionsSQL)
                     {
+                        if (comADOX != null) comADOX.Dispose();
+                        if (cnADOX != null) cnADOX.Dispose();
                         instruction = i.Value;
                         string connexionChaine = i.Groups[1].Value.Replace("/", "\\").Replace("\r", "").Replace("\n", "").Replace("&0x20;", " ");
                         cnADOX = new OleDbConnection(connexionChaine);
@@ -712,7 +714,7 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
             {
                 fichierExportation = rgxMarqueurExporter.Match(sequenceRedirection).Groups[1].Value;
                 // « /d » marque la date, sauf au début d'un nom de dossier ou de fichier (« /donnees »).
-                fichierExportation = Regex.Replace(fichierExportation, "/d(?![\\p{L}\\d])", DateTime.Now.ToString("yyMMddhhmmss"));
+                fichierExportation = Regex.Replace(fichierExportation, "/d(?![\\p{L}\\d])", DateTime.Now.ToString("yyMMddHHmmss"));
                 fichierExportation = fichierExportation.Replace("/", "\\");
                 fichierExportation = fichierExportation.Replace("\r", "");
                 fichierExportation = fichierExportation.Replace("\n", "");
@@ -897,7 +899,7 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
                 if (exception.Message == "")
                 {
                     StringBuilder strBuilder = new StringBuilder(1024);
-                    int nChar = FormatMessage(FORMAT_MESSAGE_FROM_SYSTEM | FORMAT_MESSAGE_IGNORE_INSERTS, 0, GetLastError(), 0, strBuilder, 1024, 0);
+                    int nChar = FormatMessage(FORMAT_MESSAGE_FROM_SYSTEM | FORMAT_MESSAGE_IGNORE_INSERTS, 0, Marshal.GetLastWin32Error(), 0, strBuilder, 1024, 0);
                     if (modeSilencieux)
                         EventLog.WriteEntry(Application.ProductName, "Méthode redirigerVersImprimante\n" + strBuilder.ToString(0, nChar), EventLogEntryType.Error);
                     else

@@ -4,6 +4,7 @@
  * de Compagnon.cs (handles entiers, chaînes ANSI) ; l'impression passe par CUPS (libcups).
  */
 #include <cups/cups.h>
+#include <errno.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -26,6 +27,7 @@ static char dernierMessage[512];
 static int erreur(int code, const char *message)
 {
     derniereErreur = code;
+    errno = code;   /* lu par Marshal.GetLastWin32Error (SetLastError) */
     snprintf(dernierMessage, sizeof dernierMessage, "%s", message);
     return 0;
 }
