@@ -116,9 +116,6 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
         [DllImport("winspool.drv", EntryPoint = "WritePrinter", SetLastError = true)]
         private static extern bool WritePrinter(int hPrinter, char[] pBuf, int cdBuf, out int pcWritten);
 
-        [DllImport("kernel32.dll", EntryPoint = "GetLastError")]
-        private static extern int GetLastError(); 
-        
         [DllImport("kernel32.dll", EntryPoint = "FormatMessageA")]
         private static extern int FormatMessage(int dwFlags, int lpSource, int dwMessageId, int dwLanguageId, StringBuilder lpBuffer, int nSize, int Arguments);
 

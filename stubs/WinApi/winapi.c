@@ -126,11 +126,6 @@ int ShellExecuteA(int hwnd, const char *operation, const char *fichier, const ch
     return 42;
 }
 
-int GetLastError(void)
-{
-    return derniereErreur;
-}
-
 int FormatMessageA(int flags, int source, int idMessage, int langue, char *tampon, int taille, int arguments)
 {
     if (idMessage == derniereErreur)
