@@ -257,14 +257,12 @@ namespace CALRITRA.IU
                     }
                     else
                     {
-                        // lenX holds the height and lenY the width, so SetBounds receives lenY as
-                        // the width and lenX as the height.
-                        int top, left, lenX, lenY;
+                        int top, left, hauteur, largeur;
                         top = (int)cle.GetValue("Top", frmX.Top);
                         left = (int)cle.GetValue("Left", frmX.Left);
-                        lenX = (int)cle.GetValue("Size.Height", frmX.Size.Height);
-                        lenY = (int)cle.GetValue("Size.Width", frmX.Size.Width);
-                        frmX.SetBounds(left, top, lenY, lenX);
+                        hauteur = (int)cle.GetValue("Size.Height", frmX.Size.Height);
+                        largeur = (int)cle.GetValue("Size.Width", frmX.Size.Width);
+                        frmX.SetBounds(left, top, largeur, hauteur);
                     }
                 }
             }
