@@ -385,8 +385,8 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
 		/// </summary>
 		public int SourcePapier
 		{
-			get{ return (int)(this.cboSourcePapier.SelectedIndex + 1); }
-			set{ this.cboSourcePapier.SelectedIndex = (int)(value - 1); }
+			get{ return this.cboSourcePapier.SelectedIndex + 1; }
+			set{ this.cboSourcePapier.SelectedIndex = value - 1; }
 		}
 		#endregion
 

@@ -421,7 +421,7 @@ namespace CALRITRA.IU
 
                 // The file name is the grid's Name plus ".gxl", so two grids with the same Name
                 // under one Nom share a file. FileMode.Create truncates any previous layout.
-                path = path + "\\" + (string)gexX.GetType().GetProperty("Name").GetValue(gexX, null) + ".gxl";
+                path = path + "\\" + gexX.GetType().GetProperty("Name").GetValue(gexX, null) + ".gxl";
 
                 fs = new FileStream(path, FileMode.Create);
 
@@ -453,7 +453,7 @@ namespace CALRITRA.IU
                 {
                     path = this.pathSansVersion;
                 }
-                path = path + "\\" + this.nomSousCleSousDossier + "\\" + (string)gexX.GetType().GetProperty("Name").GetValue(gexX, null) + ".gxl";
+                path = path + "\\" + this.nomSousCleSousDossier + "\\" + gexX.GetType().GetProperty("Name").GetValue(gexX, null) + ".gxl";
 
                 // A missing layout file throws here, and the catch leaves the grid's current
                 // layout in place.
@@ -571,7 +571,7 @@ namespace CALRITRA.IU
                 // DotNetBar writes the file itself from this path, so no stream is opened or
                 // closed here. The file name is DefinitionName as it stands, with no extension
                 // added.
-                path = path + "\\" + (string)dnbX.GetType().GetProperty("DefinitionName").GetValue(dnbX, null);
+                path = path + "\\" + dnbX.GetType().GetProperty("DefinitionName").GetValue(dnbX, null);
 
                 dnbX.GetType().GetMethod("SaveDefinition").Invoke(dnbX, new object[] { path });
 
@@ -596,7 +596,7 @@ namespace CALRITRA.IU
                 {
                     path = this.pathSansVersion;
                 }
-                path = path + "\\" + this.nomSousCleSousDossier + "\\" + (string)dnbX.GetType().GetProperty("DefinitionName").GetValue(dnbX, null);
+                path = path + "\\" + this.nomSousCleSousDossier + "\\" + dnbX.GetType().GetProperty("DefinitionName").GetValue(dnbX, null);
 
                 dnbX.GetType().GetMethod("LoadDefinition").Invoke(dnbX, new object[] { path });
 
