@@ -667,7 +667,7 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
             int copies = 1;
             int pageDe = 0;
             int pageA = 0;
-            int sourcePapier = 7;
+            int sourcePapier = (int)CrystalDecisions.Shared.PaperSource.Auto;
             int taillePapier = 0;
             try
             {
