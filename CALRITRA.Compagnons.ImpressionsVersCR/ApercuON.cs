@@ -8,7 +8,7 @@ using CALRITRA.Compagnons.Partagees;
 namespace CALRITRA.Compagnons.ImpressionsVersCR
 { 	
 	/// <summary>
-	/// Description r?sum?e de ApercuON.
+	/// Description résumée de ApercuON.
 	/// </summary>
 	public class ApercuON : Form
 	{
@@ -36,10 +36,10 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
 			base.Dispose(disposing);
 		}
 
-		#region Code g?n?r? par le Concepteur Windows Form
+		#region Code généré par le Concepteur Windows Form
 		/// <summary>
-		/// M?thode requise pour la prise en charge du concepteur - ne modifiez pas
-		/// le contenu de cette m?thode avec l'?diteur de code.
+		/// Méthode requise pour la prise en charge du concepteur - ne modifiez pas
+		/// le contenu de cette méthode avec l'éditeur de code.
 		/// </summary>
 		private void InitializeComponent()
 		{
@@ -125,7 +125,7 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
 			this.ResumeLayout(false);
 
 		}
-		#endregion Code g?n?r? par le Concepteur Windows Form
+		#endregion Code généré par le Concepteur Windows Form
 
 		/// <summary>
 		/// Runs once the window handle exists, which the call below needs; the title replaces the

@@ -64,8 +64,8 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
 		#region Windows Form Designer generated code
 
 		/// <summary>
-		/// M?thode requise pour la prise en charge du concepteur - ne modifiez pas
-		/// le contenu de cette m?thode avec l'?diteur de code.
+		/// Méthode requise pour la prise en charge du concepteur - ne modifiez pas
+		/// le contenu de cette méthode avec l'éditeur de code.
 		/// </summary>
 		private void InitializeComponent()
 		{
@@ -317,7 +317,7 @@ namespace CALRITRA.Compagnons.ImpressionsVersCR
 			Formulaires.MettreAuPremierPlan(this.Handle);
 		}
 
-		#region M?thodes publiques
+		#region Méthodes publiques
 
 		public string NomImprimante
 		{
